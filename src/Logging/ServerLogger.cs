@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Specialized;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace FenvaVia.Logging
+{
+    class ServerLogger
+    {
+        /// <summary>
+        /// Null until StartLogging runs, so calling Log before it throws NullReferenceException.
+        /// </summary>
+        static List<String> logs;
+
+        public static void StartLogging()
+        {
+            logs = new List<String>();
+        }
+
+        public static void Log(String log)
+        {
+            // "hh" is a 12-hour clock with no AM/PM marker, so 01.05 and 13.05 print alike.
+            logs.Add(DateTime.Now.ToString("hh.mm.ss.fff") + " " +log);
+        }
+
+        public static void Log(String log, params object[] args)
+        {
+            Log(String.Format(log, args));
+        }
+
+        public static void EndLogging()
+        {
+            using (var client = new System.Net.WebClient())
+            {
+                var values = new NameValueCollection();
+                // Entries are joined with CRLF, then sent as Base64 of their UTF-8 bytes.
+                values.Add("log", encode(dump()));
+                values.Add("route", ConnectorForm.routeID);
+
+                var url = "https://www.route-service.example/connectorapi/log/";
+
+                var response = client.UploadValues(url, "POST", values);
+
+                Console.WriteLine("Response: {0}", Encoding.UTF8.GetString(response));
+            }
+        }
+
+
+        static String dump()
+        {
+            return String.Join("\r\n", logs);
+        }
+
+        static String encode(string s)
+        {
+            byte[] encbuff = System.Text.Encoding.UTF8.GetBytes(s);
+            return Convert.ToBase64String(encbuff);
+        }
+    }
+}

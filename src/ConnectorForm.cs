@@ -56,7 +56,8 @@ namespace FenvaVia
 			this.setRouteTrackEnabled(false);
 			BackgroundWorker worker = new BackgroundWorker();
 			worker.DoWork += this.callAPI;
-			worker.RunWorkerAsync();
+			// Started once the window's handle exists, since the worker's Invoke and BeginInvoke need it.
+			this.Load += (s, e) => worker.RunWorkerAsync();
         }
 
 		private void ExportButton_Click(object sender, EventArgs e)
@@ -104,8 +105,8 @@ namespace FenvaVia
 			{
 				// The version string is appended directly after "connectorwindows", with no
 				// separator.
-				string downloadUrl = string.Format("https://www.mellevex.com/download/downloadroute/key/{0}/format/{1}/origin/connectorwindows{2}",
-							ConnectorForm.routeID, extension, FormatMethods.getVersionString(navigation.getFormat()));
+				string downloadUrl = string.Format("{3}download/downloadroute/key/{0}/format/{1}/origin/connectorwindows{2}",
+							ConnectorForm.routeID, extension, FormatMethods.getVersionString(navigation.getFormat()), Properties.Settings.Default.ServerURL);
 				ServerLogger.Log("Route stored at {0}", downloadUrl);
 
 				// Download the route file into a temp directory
@@ -119,7 +120,7 @@ namespace FenvaVia
 				ServerLogger.Log("Aborting.");
 				// This runs on the worker thread, so UI calls are marshalled with BeginInvoke.
 				this.BeginInvoke((Action)(() => {
-					MessageBox.Show(strings.tomtom_rider_export_failed, strings.export_failed_title);
+					MessageBox.Show(strings.export_failed_message, strings.export_failed_title);
 				}));
 				return;
 			}
@@ -192,7 +193,7 @@ namespace FenvaVia
 			{
 				try
 				{
-					string url = string.Format("https://www.mellevex.com/connectorapi/route/route/{0}/windows/{1}", ConnectorForm.routeID, this.version);
+					string url = string.Format("{2}connectorapi/route/route/{0}/windows/{1}", ConnectorForm.routeID, this.version, Properties.Settings.Default.ServerURL);
 
 					ServerLogger.Log("Calling URL {0}", url);
 					string result = webClient.DownloadString(url);

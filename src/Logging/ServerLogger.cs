@@ -38,11 +38,20 @@ namespace FenvaVia.Logging
                 values.Add("log", encode(dump()));
                 values.Add("route", ConnectorForm.routeID);
 
-                var url = "https://www.route-service.example/connectorapi/log/";
+                var url = Properties.Settings.Default.LogURL;
 
-                var response = client.UploadValues(url, "POST", values);
+                // A failed upload is only reported, so that the window still closes without a
+                // connection.
+                try
+                {
+                    var response = client.UploadValues(url, "POST", values);
 
-                Console.WriteLine("Response: {0}", Encoding.UTF8.GetString(response));
+                    Console.WriteLine("Response: {0}", Encoding.UTF8.GetString(response));
+                }
+                catch (System.Net.WebException e)
+                {
+                    Console.WriteLine("Log upload failed: {0}", e.Message);
+                }
             }
         }
 

@@ -11,5 +11,21 @@ namespace FenvaVia.Properties
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.mellevex.com/")]
+        public string ServerURL {
+            get {
+                return ((string)(this["ServerURL"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://www.route-service.example/connectorapi/log/")]
+        public string LogURL {
+            get {
+                return ((string)(this["LogURL"]));
+            }
+        }
     }
 }

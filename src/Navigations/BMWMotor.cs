@@ -1,0 +1,29 @@
+namespace FenvaVia.Navigations
+{
+    /// <summary>
+    /// BMW Motorrad navigator (GPX 1.1), through the portable-device Garmin exporter.
+    /// </summary>
+    class BMWMotor : Navigation
+    {
+        public override ExportMethods.ExportMethod ExportMethod
+        {
+            get
+            {
+                return new ExportMethods.PortableDevices.GarminNew();
+            }
+        }
+
+        public override Format getFormat()
+        {
+            return Format.GPX1_1;
+        }
+
+        public override string Name
+        {
+            get
+            {
+                return strings.bmw_motor;
+            }
+        }
+    }
+}

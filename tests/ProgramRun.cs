@@ -17,20 +17,20 @@ sealed class ProgramRun : IDisposable
     public static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
     public const string Title = "MelleVex - v4.7";
     static int port = 8460;
-    readonly Process process;
+    readonly ProcessStartInfo info;
+    Process process;
     readonly StringBuilder output = new StringBuilder();
     public readonly string Devices = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
     public readonly string BrowserLog = Path.GetTempFileName();
 
     public ProgramRun(string link, string routes = null, bool noServer = false)
     {
-        var info = new ProcessStartInfo("bash", Root + "/stubs/start " + link)
+        info = new ProcessStartInfo("bash", Root + "/stubs/start " + link)
         {
             UseShellExecute = false,
             RedirectStandardOutput = true,
             RedirectStandardError = true
         };
-        info.EnvironmentVariables["PORT"] = (port++).ToString();
         info.EnvironmentVariables["PORTABLE_DEVICES"] = Devices;
         info.EnvironmentVariables["BROWSER_LOG"] = BrowserLog;
         info.EnvironmentVariables["NO_SERVER"] = noServer ? "1" : "";
@@ -38,6 +38,12 @@ sealed class ProgramRun : IDisposable
         {
             info.EnvironmentVariables["ROUTES"] = routes;
         }
+        Start();
+    }
+
+    void Start()
+    {
+        info.EnvironmentVariables["PORT"] = (port++).ToString();
         process = new Process { StartInfo = info };
         process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
         process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
@@ -53,8 +59,8 @@ sealed class ProgramRun : IDisposable
 
     static string Run(string program, string arguments)
     {
-        var info = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-        using (var p = Process.Start(info))
+        var call = new ProcessStartInfo(program, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+        using (var p = Process.Start(call))
         {
             string text = p.StandardOutput.ReadToEnd();
             p.WaitForExit();
@@ -66,6 +72,12 @@ sealed class ProgramRun : IDisposable
     {
         for (int i = 0; !done(); i++)
         {
+            // Mono here now and then fails to open the display at start: that run is started again.
+            if (process.HasExited && Output.Contains("Could not open display"))
+            {
+                lock (output) output.Clear();
+                Start();
+            }
             Assert.True(i < 150, "Timed out waiting for " + what + "; output:\n" + Output);
             Thread.Sleep(200);
         }

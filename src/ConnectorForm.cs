@@ -463,6 +463,8 @@ namespace FenvaVia
 			this.BrandBox.DisplayMember = "Key";
 			this.BrandBox.ValueMember = "Value";
 			this.BrandBox.DropDownStyle = ComboBoxStyle.DropDownList;
+			// Mono sizes the drop-down before it raises DropDown, so the width is also set here.
+			this.BrandBox_DropDown(this.BrandBox, EventArgs.Empty);
 
 			// Refresh the page
 			this.Refresh();

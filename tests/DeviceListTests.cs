@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
@@ -19,15 +18,10 @@ public class DeviceListTests
     readonly object form = FormatterServices.GetUninitializedObject(typeof(ConnectorForm));
     readonly ComboBox box = new ComboBox { BindingContext = new BindingContext(), Width = 100 };
 
-    void Call(string method, params object[] arguments)
-    {
-        typeof(ConnectorForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, arguments);
-    }
-
     List<string> Build(bool routeTrack)
     {
         typeof(ConnectorForm).GetField("BrandBox", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, box);
-        Call("setRouteTrackEnabled", routeTrack);
+        typeof(ConnectorForm).GetMethod("setRouteTrackEnabled", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { routeTrack });
         return box.Items.Cast<KeyValuePair<string, Navigation>>().Select(p => p.Key).ToList();
     }
 
@@ -43,7 +37,6 @@ public class DeviceListTests
     public void DropDownWidensToTheLongestEntry()
     {
         string longest = Build(false).OrderBy(d => d.Length).Last();
-        Call("BrandBox_DropDown", box, EventArgs.Empty);
         using (Graphics g = box.CreateGraphics())
         {
             Assert.Equal((int)g.MeasureString(longest, box.Font).Width, box.DropDownWidth);

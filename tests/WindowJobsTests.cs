@@ -92,6 +92,7 @@ public class WindowJobsTests
             run.Window("Export completed");
             Assert.Contains(content, File.ReadAllText(Path.Combine(run.Devices, device, "Internal Storage", file)));
             run.Click("OK");
+            run.Window("Export");
             run.Close();
             Assert.Contains("Export clicked for key " + (place == 1 ? "TomTom Rider (GPX 1.1)" : "TomTom (ITN)"), run.WaitForExit());
         }

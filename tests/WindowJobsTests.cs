@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 /// <summary>
@@ -75,7 +76,7 @@ public class WindowJobsTests
         run.WaitForRoute();
         if (place > 0)
         {
-            run.Keys(string.Join(" ", new string[place]).Replace(" ", "Down ") + "Down");
+            run.Keys(string.Join(" ", Enumerable.Repeat("Down", place)));
         }
         run.Click("Export");
     }

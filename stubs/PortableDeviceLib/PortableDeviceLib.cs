@@ -102,16 +102,12 @@ namespace PortableDeviceLib
             }
         }
 
+        /// <summary>
+        /// The program deletes only files, before it pushes one of the same name.
+        /// </summary>
         public void Delete(PortableDeviceObject item)
         {
-            if (item is PortableDeviceContainerObject)
-            {
-                Directory.Delete(item.Path, true);
-            }
-            else
-            {
-                File.Delete(item.Path);
-            }
+            File.Delete(item.Path);
         }
 
         /// <summary>

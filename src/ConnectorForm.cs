@@ -62,9 +62,9 @@ namespace FenvaVia
 
 		private void ExportButton_Click(object sender, EventArgs e)
 		{
-			// Saved so the completion handler, which runs back on the UI thread, can restore the
-			// label.
-			this.originalExportButtonText = this.ExportButton.Text;
+			// Saved once, so the completion handler, which runs back on the UI thread, can restore
+			// the label even after a click during a running export.
+			this.originalExportButtonText = this.originalExportButtonText ?? this.ExportButton.Text;
 			this.ExportButton.Text = strings.export_button_waiting;
 			BackgroundWorker worker = new BackgroundWorker();
 			worker.RunWorkerCompleted += this.exportWorker_RunWorkerCompleted;
@@ -170,6 +170,10 @@ namespace FenvaVia
 				}
 				// Export failed
 				ServerLogger.Log("Export failed");
+			}
+			finally
+			{
+				File.Delete(downloadFile);
 			}
 		}
 
@@ -293,7 +297,7 @@ namespace FenvaVia
 				}
 				catch (WebException ex)
 				{
-					ServerLogger.Log("Caught WebException", ex.Message);
+					ServerLogger.Log("Caught WebException {0}", ex.Message);
 					if (ex.Status == WebExceptionStatus.ProtocolError)
 					{
 						HttpWebResponse response = ex.Response as HttpWebResponse;
@@ -341,6 +345,15 @@ namespace FenvaVia
 							Close();
 						}));
 					}
+				}
+				catch (Exception ex)
+				{
+					// An answer that is not the route's JSON ends the session like a failed connection.
+					ServerLogger.Log("Caught Exception {0}", ex.ToString());
+					this.BeginInvoke((Action)(() => {
+						MessageBox.Show(strings.connection_failure, "MelleVex", MessageBoxButtons.OK, MessageBoxIcon.Error);
+						Close();
+					}));
 				}
 			}
 		}
@@ -398,6 +411,8 @@ namespace FenvaVia
 					width = newWidth;
 				}
 			}
+
+			g.Dispose();
 
 			// Set the width to the maximum item found
 			senderComboBox.DropDownWidth = width;

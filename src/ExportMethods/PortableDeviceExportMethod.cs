@@ -97,11 +97,10 @@ namespace FenvaVia.ExportMethods
                                 }
 
                                 ServerLogger.Log("Calling push");
-                                storageAdapter.Push(dest, System.IO.File.OpenRead(path), actualName, fileSize);
-                                ServerLogger.Log("Disconnect");
-                                // The disconnect happens only on success; failure paths leave the
-                                // device connected.
-                                device.Disconnect();
+                                using (Stream stream = System.IO.File.OpenRead(path))
+                                {
+                                    storageAdapter.Push(dest, stream, actualName, fileSize);
+                                }
                                 return;
 
                           }
@@ -117,6 +116,11 @@ namespace FenvaVia.ExportMethods
                 {
                     ServerLogger.Log("Caught Exception {0} while reading device {1}", ex.ToString(), device.FriendlyName);
                     ServerLogger.Log("with message: {0}", ex.Message);
+                }
+                finally
+                {
+                    ServerLogger.Log("Disconnect");
+                    device.Disconnect();
                 }
             }
 

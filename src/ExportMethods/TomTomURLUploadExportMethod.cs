@@ -15,9 +15,8 @@ namespace FenvaVia.ExportMethods
             {
                 using (var formData = new MultipartFormDataContent())
                 {
-                    // With a two-second timeout, a slow server makes the blocking Result throw an
-                    // AggregateException.
-                    client.Timeout = new TimeSpan(0, 0, 2);
+                    // Two minutes, so that an upload over a slow connection can finish.
+                    client.Timeout = new TimeSpan(0, 2, 0);
                     formData.Add(fileStreamContent, "file", fileName);
                     // The blocking Result would deadlock if this were called on a UI thread that
                     // has a synchronization context.

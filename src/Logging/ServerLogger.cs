@@ -20,8 +20,7 @@ namespace FenvaVia.Logging
 
         public static void Log(String log)
         {
-            // "hh" is a 12-hour clock with no AM/PM marker, so 01.05 and 13.05 print alike.
-            logs.Add(DateTime.Now.ToString("hh.mm.ss.fff") + " " +log);
+            logs.Add(DateTime.Now.ToString("HH.mm.ss.fff") + " " +log);
         }
 
         public static void Log(String log, params object[] args)

@@ -115,7 +115,6 @@ namespace PortableDeviceLib
         /// </summary>
         public void Push(PortableDeviceContainerObject folder, Stream stream, string name, ulong size)
         {
-            using (stream)
             using (FileStream file = new FileStream(System.IO.Path.Combine(folder.Path, name), FileMode.CreateNew))
             {
                 stream.CopyTo(file);

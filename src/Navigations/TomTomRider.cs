@@ -1,6 +1,3 @@
-using FenvaVia.ExportMethods.PortableDevices;
-using FenvaVia;
-
 namespace FenvaVia.Navigations
 {
     /// <summary>
@@ -17,12 +14,9 @@ namespace FenvaVia.Navigations
             }
         }
 
-        /// <summary>
-        /// The stray second semicolon is an empty statement and changes nothing.
-        /// </summary>
         public override Format getFormat()
         {
-            return Format.GPX1_1; ;
+            return Format.GPX1_1;
         }
 
         public override string Name

@@ -16,15 +16,7 @@ namespace FenvaVia.ExportMethods.PortableDevices
         {
             string lookingFor = "tomtom";
             ServerLogger.Log("Looking for device.Model lowercase contains {0}, got {1}", lookingFor, device.Model);
-            var ret = device.Model.ToLower().Contains(lookingFor);
-            if (ret)
-            {
-                return ret;
-            }
-            else
-            {
-                return false;
-            }
+            return device.Model.ToLower().Contains(lookingFor);
          }
 
         public override PortableDeviceContainerObject DestinationFolder(PortableDeviceFunctionalObject storage)

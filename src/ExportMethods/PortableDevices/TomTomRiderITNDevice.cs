@@ -20,15 +20,7 @@ namespace FenvaVia.ExportMethods.PortableDevices
             ServerLogger.Log("Looking for device.Model lowercase contains {0}, got {1}", lookingFor, device.Model);
 
             // A null Model throws here, and the base loop catches that as a storage failure.
-            var isCorrect = device.Model.ToLower().Contains(lookingFor);
-            if (isCorrect)
-            {
-                return true;
-            }
-            else
-            {
-                return false;
-            }
+            return device.Model.ToLower().Contains(lookingFor);
         }
 
         public override PortableDeviceContainerObject DestinationFolder(PortableDeviceFunctionalObject storage)

@@ -39,9 +39,9 @@ namespace FenvaVia.ExportMethods
                 {
                     // The refresh pattern is per exporter because a deeper pattern enumerates more
                     // levels and takes longer on large devices.
-                    string path2 = RefreshPath();
-                    ServerLogger.Log("Calling refresh on {0} (could be slow!!)", path2);
-                    device.RefreshContent(new PortableDeviceLib.PathEnumerateHelper(path2));
+                    string refreshPath = RefreshPath();
+                    ServerLogger.Log("Calling refresh on {0} (could be slow!!)", refreshPath);
+                    device.RefreshContent(new PortableDeviceLib.PathEnumerateHelper(refreshPath));
                     ServerLogger.Log("Visiting device: {0}", device.FriendlyName);
                     StorageServicesAdapter storageAdapter = new StorageServicesAdapter(device);
                     foreach (PortableDeviceFunctionalObject storage in storageAdapter.Storages)
@@ -72,7 +72,7 @@ namespace FenvaVia.ExportMethods
                                 // duplicate.
                                 ServerLogger.Log("Deletion check:", toName, actualName);
                                 // Check if file exist and then delete them
-                                PortableDeviceObject itn = dest.Childs.SingleOrDefault(c =>
+                                PortableDeviceObject existingFile = dest.Childs.SingleOrDefault(c =>
                                 {
                                     ServerLogger.Log("Visiting file {0}", c.Name);
                                     if (c is PortableDeviceFileObject)
@@ -88,12 +88,12 @@ namespace FenvaVia.ExportMethods
                                         return false;
                                     }
                                 });
-                                if (itn != null)
+                                if (existingFile != null)
                                 {
-                                    ServerLogger.Log("Attempting to delete object {0}", itn.Name);
+                                    ServerLogger.Log("Attempting to delete object {0}", existingFile.Name);
                                     // The older copy is deleted before the push, so a push that
                                     // fails after this point leaves no route in the folder.
-                                    storageAdapter.Delete(itn);
+                                    storageAdapter.Delete(existingFile);
                                 }
 
                                 ServerLogger.Log("Calling push");

@@ -244,7 +244,7 @@ namespace FenvaVia
 						string name = (string)jsonResult["name"];
 						// The plain name is kept apart from the prefixed display text, because
 						// export uses the unprefixed name.
-						string displayName = (string)jsonResult["name"];
+						string displayName = name;
 
 						if (this.isRouteTrack)
 						{
@@ -400,7 +400,7 @@ namespace FenvaVia
 				? SystemInformation.VerticalScrollBarWidth : 0;
 
 			int newWidth;
-			foreach (KeyValuePair<string, Navigation> s in ((ComboBox)sender).Items)
+			foreach (KeyValuePair<string, Navigation> s in senderComboBox.Items)
 			{
 				// Calculate the width of the item
 				string item = s.Key;

@@ -308,14 +308,14 @@ namespace FenvaVia
 							ServerLogger.Log("HTTP Status Code: {0}", statusCode);
 							// Only 404 gets its own message. Every other HTTP status and transport
 							// failure shows the generic connection failure and closes.
-							if (statusCode == 404)
+							if (response.StatusCode == HttpStatusCode.NotFound)
 							{
 								this.BeginInvoke((Action)(() => {
 									MessageBox.Show(strings.unknown_route_message, strings.no_route_title, MessageBoxButtons.OK, MessageBoxIcon.Error);
 									Close();
 								}));
 							}
-							else if (statusCode == 400)
+							else if (response.StatusCode == HttpStatusCode.BadRequest)
 							{
 								this.BeginInvoke((Action)(() => {
 									MessageBox.Show(strings.connection_failure, "MelleVex", MessageBoxButtons.OK, MessageBoxIcon.Error);
